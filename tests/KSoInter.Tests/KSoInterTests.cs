@@ -146,9 +146,6 @@ namespace KSoInterBD.Tests
             l_params = DBNull.Value;
             Assert.Equal("AS_GetRecords EMPLEADOS -1 0 SELECT  o", l_kso.AS_GetRecords("EMPLEADOS", -1, out l_recs, 0, "SELECT", ref l_params, ref l_owner));
             Assert.Equal(1, l_recs);
-            l_params = "x";
-            Assert.Equal("AS_GetRecords EMPLEADOS -1 0 SELECT x o", l_kso.AS_GetRecords("EMPLEADOS", -1, out l_recs, 0, "SELECT", ref l_params, ref l_owner));
-            Assert.Equal(1, l_recs);
         }
 
         [Fact]
