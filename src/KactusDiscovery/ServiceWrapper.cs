@@ -14,7 +14,7 @@ namespace KactusDiscovery
         /// </summary>
         public ServiceWrapper(string valueA, string valueB)
         {
-            ChannelFactory<T> l_factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            ChannelFactory<T> l_factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
             Channel = l_factory.CreateChannel();
         }
     }

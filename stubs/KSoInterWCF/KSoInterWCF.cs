@@ -33,7 +33,7 @@ namespace KSoInterWCF
             g_clave = pClave;
             g_proveedores = pProveedores;
             ServiceHost l_host = new ServiceHost(typeof(KSoInterWCF));
-            l_host.AddServiceEndpoint(typeof(IKSoInterWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/");
+            l_host.AddServiceEndpoint(typeof(IKSoInterWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + pPuerto + "/");
             l_host.Open();
             return l_host;
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using Xunit;
@@ -16,6 +17,7 @@ namespace KSoInterBD.Tests
         private readonly int l_puerto;
         private ServiceHost l_host;
         private readonly KSoInter l_kso = new KSoInter();
+        private readonly TextWriter l_consola = Console.Out;
 
         public KSoInterTests()
         {
@@ -31,6 +33,27 @@ namespace KSoInterBD.Tests
         {
             l_kso.Dispose();
             l_host.Abort();
+            Console.SetOut(l_consola);
+        }
+
+        /// <summary>
+        /// Salida de consola que demora cada llamada del servidor sustituto un segundo
+        /// </summary>
+        private class SalidaLenta : StringWriter
+        {
+            public override void WriteLine(string value)
+            {
+                System.Threading.Thread.Sleep(1000);
+            }
+        }
+
+        /// <summary>
+        /// La siguiente llamada llega al servidor y vence el plazo del canal antes de la respuesta
+        /// </summary>
+        private void Demorar()
+        {
+            Console.SetOut(new SalidaLenta());
+            ((IContextChannel)typeof(KSoInter).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(l_kso)).OperationTimeout = TimeSpan.FromMilliseconds(300);
         }
 
         private int Login(string pClave, out Object pDataOUT, out String pStError)
@@ -55,6 +78,8 @@ namespace KSoInterBD.Tests
             Assert.Equal(0, Login("clave", out l_data_out, out l_error));
             Assert.Equal(new object[] { "ADMIN" }, l_data_out);
             Assert.Equal("", l_error);
+            Demorar();
+            Assert.Equal(1, Login("clave", out l_data_out, out l_error));
         }
 
         [Fact]
@@ -91,6 +116,8 @@ namespace KSoInterBD.Tests
             Assert.Equal(1, l_kso.EjecutarSQL(new object[] { "SELECT 1" }, out l_data_out, out l_error));
             Assert.Equal(new object[] { "", "SELECT 1" }, l_data_out);
             Assert.Equal("", l_error);
+            Demorar();
+            Assert.StartsWith("System.TimeoutException", Assert.Throws<COMException>(() => l_kso.EjecutarSQL(new object[] { "UPDATE" }, out l_data_out, out l_error)).Message);
         }
 
         [Fact]
@@ -156,6 +183,8 @@ namespace KSoInterBD.Tests
             Object l_owner = "o";
             Assert.Equal(DBNull.Value, l_kso.AS_ApplyUpdates("NOMINA", "delta", 0, out l_errores, ref l_owner));
             Assert.Equal(0, l_errores);
+            Demorar();
+            Assert.StartsWith("System.TimeoutException", Assert.Throws<COMException>(() => l_kso.AS_ApplyUpdates("NOMINA", "delta", 0, out l_errores, ref l_owner)).Message);
         }
 
         [Fact]

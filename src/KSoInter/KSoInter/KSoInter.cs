@@ -60,12 +60,9 @@ namespace KSoInterBD
                 g_resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (g_resultado == null) { return DBNull.Value; } else { return g_resultado; }
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                Object t_resultado;
-                t_resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (t_resultado == null) { return DBNull.Value; } else { return t_resultado; }
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -261,13 +258,13 @@ namespace KSoInterBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -448,14 +445,9 @@ namespace KSoInterBD
                 pDataOUT = dataOutParams;
                 return resultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                Object[] dataParams = (Object[])pDataIN;
-                Object[] dataOutParams;
-                Int32 resultado = com.EjecutarSQL(dataParams, out dataOutParams, out pStError);
-                pDataOUT = dataOutParams;
-                return resultado;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
