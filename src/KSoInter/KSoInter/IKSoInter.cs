@@ -10,7 +10,7 @@ namespace KSoInterBD
     [ComVisibleAttribute(true), Guid("C97508D2-60BE-497E-8B21-5FE4B8ED8AC7")]
     public interface IKSoInter
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         Int32 ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError);
         Int32 Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
