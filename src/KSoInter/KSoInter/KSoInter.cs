@@ -56,9 +56,8 @@ namespace KSoInterBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                Object g_resultado;
-                g_resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (g_resultado == null) { return DBNull.Value; } else { return g_resultado; }
+                l_resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (l_resultado == null) { return DBNull.Value; } else { return l_resultado; }
             }
             catch (TimeoutException ex)
             {
@@ -98,18 +97,18 @@ namespace KSoInterBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                Object g_resultado;
-                g_resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pData, ref OwnerData);
+                Object l_resultado;
+                l_resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pData, ref OwnerData);
                 Params = "";
-                return g_resultado;
+                return l_resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                Object t_resultado;
-                t_resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pData, ref OwnerData);
+                Object l_resultado;
+                l_resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pData, ref OwnerData);
                 Params = "";
-                return t_resultado;
+                return l_resultado;
             }
             catch (Exception ex)
             {
@@ -378,8 +377,7 @@ namespace KSoInterBD
             try
             {
                 Object[] dataParams = (Object[])pDataIN;
-                Int32 resultado = com.GenerarRMT(dataParams);
-                return resultado;
+                return com.GenerarRMT(dataParams);
             }
             catch (FaultException ex)
             {
